@@ -50,7 +50,7 @@ namespace VRPlayerSDK
                 screenManager.UpdateScreenTexture(decoder.GetSphereTexture(),decoder.GetFOVTexture());
                 decoder.SetBeginUpdateFov(true);
             }
-            else if (playerMediaData.type >= PlayerType.PlayerType4K_Side_By_Side)
+            else if (playerMediaData.type >= PlayerType.PlayerType2D_360)
             {
                 screenManager.UpdateScreenTexture(decoder.GetVideoTexture(),decoder.GetVideoTexture());
             }

@@ -101,6 +101,7 @@ namespace VRPlayerSDK
             Debug.Log("BRIDATROPlayer awake");
             // Copied only in Awake, so changing the Inspector value at runtime has no effect.
             Log.LogLevel = LogLevel;
+            Decoder.SetLogFilePath(ActivityHelper.GetFilesDir(LogFilePath));
             screenManager = gameObject.GetComponent<ScreenManager>();
             if (screenManager == null)
             {

@@ -129,7 +129,7 @@ namespace VRPlayerSDK
             {
                 // Relies on enum order: every media type ordered from the 8K field-of-view type
                 // onward uses the UpdateFov event.
-                if(mediaData.type < MediaType.MediaType_360PanoFovVideo_8KFov)
+                if(mediaData.type < PlayerType.PlayerType8K)
                 {
                     IssuePluginEvent(MediaSurfaceEventType.Update);
                 }

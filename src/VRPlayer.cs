@@ -1,5 +1,4 @@
 using UnityEngine;
-using static IPlayer;
 using System;
 
 namespace VRPlayerSDK

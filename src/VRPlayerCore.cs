@@ -16,6 +16,7 @@ namespace VRPlayerSDK
 
     public enum PlayerType
     {
+        Invalid = -1,
         PlayerType2D,
         PlayerType3D_LR,
         PlayerType3D_UD,
