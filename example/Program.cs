@@ -50,6 +50,8 @@ namespace VRPlayerExample
             bool running = true;
             while (running)
             {
+                EngineHost.RunFrame();
+                Thread.Sleep(16);
                 if (DateTime.Now >= waitUntil)
                 {
                     if (lines.TryTake(out string line))
@@ -61,8 +63,6 @@ namespace VRPlayerExample
                         running = false;
                     }
                 }
-                EngineHost.RunFrame();
-                Thread.Sleep(16);
             }
             player.Release();
             Say("bye");

@@ -54,6 +54,7 @@ namespace VRPlayerSDK
             {
                 screenManager.UpdateScreenTexture(decoder.GetVideoTexture(),decoder.GetVideoTexture());
             }
+            galvorioVRPlayer.onPreparedCallback?.Invoke();
         }
         
         private void OnCoreInfoHandler(int what, int extra = 0)

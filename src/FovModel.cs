@@ -50,6 +50,7 @@ namespace VRPlayerSDK
         {
             Debug.Log("[8kFOV] initFovMesh bExtTexOES = " + bExtTexOES.ToString());
             initFovMesh(bExtTexOES);
+            gameObject.GetComponent<MeshRenderer>().material = mat;
 
         }
 

@@ -115,9 +115,10 @@ namespace VRPlayerSDK
         }
 
         /// <summary>
-        /// An 18-byte tile-index array; all zeros is the value used whenever tiles are not shown.
+        /// A 26-byte tile array (8 header bytes, then the 18 tile slots); all zeros is the value used
+        /// whenever tiles are not shown.
         /// </summary>
-        private byte[] DefaultFovArray = new byte[18];
+        private byte[] DefaultFovArray = new byte[26];
 
 
         public override int StartPlayer()

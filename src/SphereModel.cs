@@ -39,6 +39,7 @@ namespace VRPlayerSDK
 
         private void Start() 
         {
+            gameObject.GetComponent<MeshRenderer>().material = mat;
             CreateSphereMeshInfo();
         }
 
