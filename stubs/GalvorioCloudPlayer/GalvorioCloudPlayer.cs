@@ -362,6 +362,12 @@ namespace com.galvorio.cloudplayer.sdk
                     {
                         return;
                     }
+                    if (seekPending)
+                    {
+                        readPosition = (long)position * BytesPerMs;
+                        seekPending = false;
+                        buffered = true;
+                    }
                     if (playing)
                     {
                         position += now - last;
@@ -378,12 +384,6 @@ namespace com.galvorio.cloudplayer.sdk
                         position = length;
                         playing = false;
                         completed = true;
-                    }
-                    if (seekPending)
-                    {
-                        readPosition = (long)position * BytesPerMs;
-                        seekPending = false;
-                        buffered = true;
                     }
                     at = position;
                 }
