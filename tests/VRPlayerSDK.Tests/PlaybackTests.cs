@@ -104,6 +104,10 @@ namespace VRPlayerSDK.Tests
 
             player.Resume();
             RunUntil(() => player.GetCurrentPosition() > paused + 100);
+            player.Suspend();
+            RunUntil(() => !player.IsPlaying());
+            player.Play();
+            RunUntil(() => player.IsPlaying());
 
             long downloaded = player.GetCurrentMediaDownloadSize();
             player.SeekTo(4500);
