@@ -183,16 +183,19 @@ namespace UnityEngine
                 }
                 T asset = (T)Activator.CreateInstance(typeof(T), true);
                 asset.name = Path.GetFileName(path);
-                foreach (string line in File.ReadLines(file))
+                if (asset is Texture texture)
                 {
-                    string[] pair = line.Trim().Split(": ");
-                    if (asset is Texture texture && pair[0] == "m_Width")
+                    foreach (string line in File.ReadLines(file))
                     {
-                        texture.width = int.Parse(pair[1]);
-                    }
-                    else if (asset is Texture texture2 && pair[0] == "m_Height")
-                    {
-                        texture2.height = int.Parse(pair[1]);
+                        string[] pair = line.Trim().Split(": ");
+                        if (pair[0] == "m_Width")
+                        {
+                            texture.width = int.Parse(pair[1]);
+                        }
+                        else if (pair[0] == "m_Height")
+                        {
+                            texture.height = int.Parse(pair[1]);
+                        }
                     }
                 }
                 return asset;
