@@ -83,6 +83,7 @@ namespace com.galvorio.cloudplayer.sdk
         private static string fileDir;
 
         private readonly object locker = new object();
+        private readonly byte[] readBuffer = new byte[64 * 1024];
         private AndroidJavaProxy onError, onBuffering, onCompletion, onSubtitle, onPrepared, onInfo;
         private HCPConfig config;
         private IntPtr surface1, surface2;
@@ -432,11 +433,10 @@ namespace com.galvorio.cloudplayer.sdk
                 from = readPosition;
                 to = Math.Min(((long)position + 1000) * BytesPerMs, stream.Length);
             }
-            byte[] buffer = new byte[64 * 1024];
             stream.Position = from;
             while (from < to)
             {
-                int read = stream.Read(buffer, 0, (int)Math.Min(buffer.Length, to - from));
+                int read = stream.Read(readBuffer, 0, (int)Math.Min(readBuffer.Length, to - from));
                 if (read <= 0)
                 {
                     break;
