@@ -64,10 +64,13 @@ namespace VRPlayerSDK
             AndroidJavaClass buildClass = new AndroidJavaClass("android.os.Build$VERSION_CODES");
             AndroidJavaClass managerClass = new AndroidJavaClass("android.content.pm.PackageManager");
             int sdk = versionClass.GetStatic<int>("SDK_INT");
-            int versionNumber = buildClass.GetStatic<int>("O");
+            int versionNumber = buildClass.GetStatic<int>("M");
 
             int PERMISSION_GRANTED = managerClass.GetStatic<int>("PERMISSION_GRANTED");
-            // Runtime checks run only from API level O upward, and only when there is at least one
+            versionClass.Dispose();
+            buildClass.Dispose();
+            managerClass.Dispose();
+            // Runtime checks run only from API level M upward, and only when there is at least one
             // permission to check.
             if (sdk >= versionNumber && permissions != null && permissions.Length > 0)
             {

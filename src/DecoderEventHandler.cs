@@ -32,7 +32,9 @@ namespace VRPlayerSDK
             decoder.SetOnErrorListener(OnCoreErrorHandler);
             decoder.SetOnInfoListener(OnCoreInfoHandler);
             decoder.SetOnSubtitleListener(OnCoreSubtitleHandler);
-            decoder.SetPlayerPreparedListener(OnCorePreparedHandler);
+            // The core reports prepared on its own thread; the handler binds textures, so it is
+            // queued for the main thread like the buffering handler.
+            decoder.SetPlayerPreparedListener(() => GalvorioVRPlayer.ExecuteOnMainThread.Enqueue(OnCorePreparedHandler));
         }
 
         /// <summary>

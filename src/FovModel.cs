@@ -59,6 +59,7 @@ namespace VRPlayerSDK
             Marshal.FreeHGlobal(vertexPositionMemory);
             Marshal.FreeHGlobal(texturePositionMemory);
             Marshal.FreeHGlobal(trianleMemory);
+            Marshal.FreeHGlobal(titleMemory);
             deallocFovMesh();
         }
         

@@ -1,5 +1,5 @@
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using UnityEngine;
 
 namespace VRPlayerSDK
@@ -21,7 +21,7 @@ namespace VRPlayerSDK
         public bool IsShowSubtitle = true;
 
         //设置主线程队列做缓存
-        public static readonly Queue<Action> ExecuteOnMainThread = new Queue<Action>();
+        public static readonly ConcurrentQueue<Action> ExecuteOnMainThread = new ConcurrentQueue<Action>();
 
         /// <summary>
         /// 当前播放视频的参数类
@@ -127,11 +127,11 @@ namespace VRPlayerSDK
 
         private void Update()
         {
-            // At most one queued action runs per frame. Queue is not thread safe, so enqueue and
-            // dequeue from different threads can race.
-            if (ExecuteOnMainThread.Count > 0)
+            // At most one queued action runs per frame; the core's threads enqueue while this
+            // dequeues.
+            if (ExecuteOnMainThread.TryDequeue(out Action action))
             {
-                ExecuteOnMainThread.Dequeue().Invoke();
+                action.Invoke();
             }
         }
 
@@ -353,6 +353,7 @@ namespace VRPlayerSDK
                 AndroidJavaObject manifestPermission = new AndroidJavaClass("android.Manifest$permission");
                 string readStorage = manifestPermission.GetStatic<string>("READ_EXTERNAL_STORAGE");
                 string writeStorage = manifestPermission.GetStatic<string>("WRITE_EXTERNAL_STORAGE");
+                manifestPermission.Dispose();
             
                 
                 // Only read permission is actually checked; write is requested only together with

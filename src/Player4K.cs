@@ -149,6 +149,7 @@ namespace VRPlayerSDK
                 // handle.
                 Release();
                 mediaData = null;
+                UnityEngine.Object.Destroy(videoTexture);
                 videoTexture = null;
                 IssuePluginEvent(MediaSurfaceEventType.Shutdown);
                 Unity_Media_Surface_SetTextureId(0);

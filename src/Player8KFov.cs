@@ -163,6 +163,8 @@ namespace VRPlayerSDK
             if (mediaPlayer != null)
             {
                 Release();
+                UnityEngine.Object.Destroy(fovTexture);
+                UnityEngine.Object.Destroy(SphereTexture);
                 fovTexture = null;
                 SphereTexture = null;
 
@@ -199,13 +201,17 @@ namespace VRPlayerSDK
                     AndroidJNI.AttachCurrentThread();
                     isPlaying = mediaPlayer.IsPlaying();
 
-                    // Keeps sending for one more idle iteration after a pause (frameCount reaches
-                    // 2) before stopping the orientation updates.
-                    if (isPlaying || frameCount > 1)
+                    // Keeps sending for one more idle iteration after a pause, then stops the
+                    // orientation updates and polls every 100 ms.
+                    if (isPlaying || frameCount < 1)
                     {
                         if (isPlaying)
                         {
                             frameCount = 0;
+                        }
+                        else
+                        {
+                            frameCount++;
                         }
 
                         // Pitch above 270 is mapped to negative, so 350 becomes -10 degrees.
@@ -229,7 +235,7 @@ namespace VRPlayerSDK
                     }
                     else
                     {
-                        frameCount++;
+                        sleepTime = 100;
                     }
                     AndroidJNI.DetachCurrentThread();
                 }

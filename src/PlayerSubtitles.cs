@@ -77,9 +77,8 @@ namespace VRPlayerSDK
             }
             else
             {
-                // RemoveAt inside a forward loop skips the element that follows each removal, so
-                // two adjacent entries with the same index leave one behind.
-                for(int i = 0; i < SubTitleData.Count; i++)
+                // Walks backward so RemoveAt does not skip the entry that follows a removal.
+                for(int i = SubTitleData.Count - 1; i >= 0; i--)
                 {
                     if(sub.index == SubTitleData[i].index)
                     {

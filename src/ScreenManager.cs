@@ -55,8 +55,8 @@ namespace VRPlayerSDK {
         {
             Log.Info("[ScreenManager][Show3Dto2D]" + ifShow2D);
             this.force2D = ifShow2D;
-            // Does nothing when mediaData is null, so a force2D value set before PrepareScreens is
-            // not applied when a screen is prepared later.
+            // Does nothing when mediaData is null; PrepareScreens applies the stored value to the
+            // next media.
             ForceScreenBto2D(force2D);
         }
 
@@ -223,11 +223,11 @@ namespace VRPlayerSDK {
 
             ScreenA = gameObjects[0];
             ScreenB = gameObjects[1];
+            ScreenARenderer = null;
+            ScreenBRenderer = null;
 
             if (ScreenA != null)
             {
-                // Renderers from an earlier prepare are kept when the new screen is null, unless
-                // CloseAllScreens has already cleared them.
                 ScreenARenderer = ScreenA.transform.GetComponent<MeshRenderer>();
 
             }
@@ -236,6 +236,7 @@ namespace VRPlayerSDK {
             {
                 ScreenBRenderer = ScreenB.transform.GetComponent<MeshRenderer>();
             }
+            ForceScreenBto2D(force2D);
 
         }
 

@@ -144,12 +144,14 @@ namespace VRPlayerSDK {
             lock (actionList)
             {
                 // Callbacks run while the lock is held, so a callback that queues more work from
-                // another thread blocks that thread until all of these finish.
-                foreach (var action in actionList)
+                // another thread blocks that thread until all of these finish. They run from a copy,
+                // so work that a callback queues on this thread waits for the next frame.
+                var actions = actionList.ToArray();
+                actionList.Clear();
+                foreach (var action in actions)
                 {
                     action(null);
                 }
-                actionList.Clear();
             }
 
 

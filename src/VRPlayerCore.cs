@@ -70,6 +70,7 @@ namespace VRPlayerSDK
         private VRPlayerSubtitleListener subtitleListener;
 
         private VRPlayerPreparedListener preparedListener;
+        private GalvorioVRPlayer.OnPreparedCallback preparedCallback;
         private VRPlayerOnInfoListener onInfoListener;
         
         private void InitListener()
@@ -190,16 +191,16 @@ namespace VRPlayerSDK
         public void Release()
         {
             Debug.Log(TAG + "Release");
-            // Stop may null hwCloudPlayer on failure, in which case destroy below is skipped.
+            // Stop drops hwCloudPlayer on failure, so the player is kept here for destroy below.
+            AndroidJavaObject player = this.hwCloudPlayer;
             Stop();
             this.isLive = false;
             this.bookmark = 0;
             this.mySurface = IntPtr.Zero;
             this.sphereSurface = IntPtr.Zero;
             this.tileSurface = IntPtr.Zero;
-            // Release leaves drmParam, the listeners and drmType unset or stale. Calling
-            // SetDrmType or any SetOn...Listener afterwards dereferences null; listeners are only
-            // rebuilt by constructing a new instance.
+            // Release leaves drmParam unset and drmType stale until the next InitDrmConfig resets
+            // it; the listeners are built anew at the end, so the instance can be prepared again.
             this.drmParam = null;
             this.drmTypeEnum = null;
             this.drmTypeNone = null;
@@ -214,11 +215,12 @@ namespace VRPlayerSDK
             // before destroy.
             UnRegisterListeners();
 
-            if (null != this.hwCloudPlayer)
+            if (null != player)
             {
-                this.hwCloudPlayer.Call("destroy");
+                player.Call("destroy");
                 hwCloudPlayer = null;
             } 
+            InitListener();
         }
         
         public bool IsLive
@@ -490,6 +492,7 @@ namespace VRPlayerSDK
                 config = null;
             }
 
+            AndroidJavaObject player = this.hwCloudPlayer;
             try
             {
                 // Listeners go on before prepareForUrl so the prepared event that triggers Start
@@ -515,8 +518,9 @@ namespace VRPlayerSDK
             catch (Exception e)
             {
                 Log.Error(TAG + "setConfig||prepareForUrl||setVrDisplay" + e.Message);
-                // Dropping the reference here does not destroy the native player; it only stops
-                // further calls through this wrapper.
+                // The native player is destroyed before the reference is dropped, also when
+                // RegisterListeners has already dropped it.
+                player?.Call("destroy");
                 hwCloudPlayer = null;
             }
         }
@@ -537,9 +541,9 @@ namespace VRPlayerSDK
                 
                 Debug.Log(TAG + "setOnInfoListener");
                 this.hwCloudPlayer.Call("setOnInfoListener", onInfoListener);
-                // Replaces any prepared callback set earlier through SetPreparedListener, so a
-                // user prepared callback registered before init is overwritten by auto-start.
-                SetPreparedListener(PrepareCallback);
+                // PrepareCallback starts playback, then calls the callback set through
+                // SetPreparedListener.
+                this.preparedListener.SetPreparedListener(PrepareCallback);
             }
             catch (Exception e)
             {
@@ -584,7 +588,7 @@ namespace VRPlayerSDK
         public void SetPreparedListener(GalvorioVRPlayer.OnPreparedCallback prepared)
         {
             Log.Info(TAG + "[helper]" + prepared.Method.Name);
-            this.preparedListener.SetPreparedListener(prepared);
+            this.preparedCallback = prepared;
         }
 
         public void SetOnErrorListener(GalvorioVRPlayer.OnErrorCallback error)
@@ -620,6 +624,7 @@ namespace VRPlayerSDK
         private void PrepareCallback()
         {
             this.Start();
+            preparedCallback?.Invoke();
         }
 
         public void SetRenderFps(string fps)

@@ -88,12 +88,12 @@ namespace android.os
     {
         public static class VERSION
         {
-            public static readonly int SDK_INT = 29;
+            public static int SDK_INT = 29;
         }
 
         public static class VERSION_CODES
         {
-            public static readonly int O = 26;
+            public static readonly int M = 23;
         }
     }
 }

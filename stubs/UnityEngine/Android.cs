@@ -7,7 +7,7 @@ using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         private readonly Type type;
         private readonly object target;
@@ -52,6 +52,13 @@ namespace UnityEngine
         public T GetStatic<T>(string fieldName)
         {
             return Wrap<T>(Field(fieldName, BindingFlags.Static).GetValue(null));
+        }
+
+        /// <summary>
+        /// There is no Java reference behind the object to free.
+        /// </summary>
+        public void Dispose()
+        {
         }
 
         public IntPtr GetRawObject()

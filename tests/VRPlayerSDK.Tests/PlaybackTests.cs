@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using com.galvorio.cloudplayer.sdk;
 using UnityEngine;
 using UnityEngine.UI;
@@ -85,6 +86,12 @@ namespace VRPlayerSDK.Tests
             Assert.Equal(0.5f, MaterialOf("screens/3D_UD_180/Screen_Down").GetTextureOffset("_MainTex").y);
             player.Show3Dto2D(true);
             Assert.Equal(0f, MaterialOf("screens/3D_UD_180/Screen_Down").GetTextureOffset("_MainTex").y);
+
+            player.Show3Dto2D(false);
+            player.Release();
+            player.Show3Dto2D(true);
+            Open(PlayerType.PlayerType3D_UD_180, MediaFile(10000));
+            Assert.Equal(0f, MaterialOf("screens/3D_UD_180/Screen_Down").GetTextureOffset("_MainTex").y);
         }
 
         [Fact]
@@ -136,6 +143,59 @@ namespace VRPlayerSDK.Tests
             Assert.True(Saw("prepared"));
             Assert.True(Saw("info " + GalvorioCloudPlayer.INFO_FIRST_FRAME + " 0"));
             Assert.False(player.IsPlaying());
+        }
+
+        [Fact]
+        public void CoreCallsThePreparedCallbackAndCanBePreparedAgainAfterRelease()
+        {
+            string path = MediaFile(20000);
+            VRPlayerCore core = new VRPlayerCore();
+            int prepared = 0, errors = 0;
+            for (int round = 1; round <= 2; round++)
+            {
+                core.SetOnErrorListener(what => errors++);
+                core.SetPreparedListener(() => prepared++);
+                core.SetMySurface(new IntPtr(1));
+                core.SetDataSource(path);
+                core.ReadyToPlay();
+                RunUntil(() => prepared == round && core.IsPlaying());
+                core.Release();
+            }
+            Assert.Equal(0, errors);
+        }
+
+        [Fact]
+        public void MainThreadWorkQueuedFromTwoThreadsDuringFramesIsKept()
+        {
+            StartPlayer();
+            int ran = 0;
+            Exception failure = null;
+            Thread[] threads = new Thread[2];
+            for (int i = 0; i < threads.Length; i++)
+            {
+                threads[i] = new Thread(() =>
+                {
+                    try
+                    {
+                        for (int n = 0; n < 200000; n++)
+                        {
+                            GalvorioVRPlayer.ExecuteOnMainThread.Enqueue(() => ran++);
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        failure = e;
+                    }
+                });
+                threads[i].Start();
+            }
+            while (threads[0].IsAlive || threads[1].IsAlive)
+            {
+                EngineHost.RunFrame();
+            }
+
+            Assert.Null(failure);
+            Assert.Equal(400000, ran + GalvorioVRPlayer.ExecuteOnMainThread.Count);
         }
 
         [Fact]

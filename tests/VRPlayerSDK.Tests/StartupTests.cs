@@ -84,6 +84,9 @@ namespace VRPlayerSDK.Tests
         public void FocusAsksForStoragePermissionsUntilReadIsGranted()
         {
             Activity activity = UnityPlayer.currentActivity;
+            int sdk = android.os.Build.VERSION.SDK_INT;
+            // The first level with runtime permissions.
+            android.os.Build.VERSION.SDK_INT = android.os.Build.VERSION_CODES.M;
             StartPlayer();
             int asked = activity.permissionRequests.Count;
 
@@ -98,6 +101,7 @@ namespace VRPlayerSDK.Tests
             activity.grantPermission(android.Manifest.permission.READ_EXTERNAL_STORAGE);
             EngineHost.SetFocus(true);
             Assert.Equal(asked + 1, activity.permissionRequests.Count);
+            android.os.Build.VERSION.SDK_INT = sdk;
         }
 
         [Fact]
@@ -121,6 +125,18 @@ namespace VRPlayerSDK.Tests
             Assert.False(delayedFired);
 
             RunUntil(() => delayedFired);
+
+            int outer = 0, inner = 0;
+            ThreadHandle.RunOnMainThread(state =>
+            {
+                outer++;
+                ThreadHandle.RunOnMainThread(innerState => inner++);
+            });
+            EngineHost.RunFrame();
+            Assert.Equal(0, inner);
+            EngineHost.RunFrame();
+            Assert.Equal(1, outer);
+            Assert.Equal(1, inner);
         }
 
         [Fact]
