@@ -2,7 +2,6 @@ namespace VRPlayerSDK
 {
     using System;
     using UnityEngine;
-    using Random = UnityEngine.Random;
 
     public delegate void FovMeshCallback(float vertexX, float vertexY, float vertexZ, float uvX, float uvY, int index);
 

@@ -38,8 +38,4 @@ namespace UnityEngine
             return System.Math.Abs(value);
         }
     }
-
-    public static class Random
-    {
-    }
 }
