@@ -13,24 +13,24 @@ namespace VRPlayerSDK
         /// <summary>
         /// Fixed upper limit on mesh vertices; the native buffers below are sized from it.
         /// </summary>
-        private const int VectexCount = 15552;
+        private const int VertexCount = 15552;
 
         [SerializeField]
         public bool bExtTexOES;
 
-        private Vector3[] vertexPositionMap = new Vector3[VectexCount];
-        private Vector2[] texturePositionMap = new Vector2[VectexCount];
+        private Vector3[] vertexPositionMap = new Vector3[VertexCount];
+        private Vector2[] texturePositionMap = new Vector2[VertexCount];
 
         /// <summary>
         /// Unmanaged buffers that the native updateFov writes into; they are freed in OnDestroy.
         /// </summary>
-        private IntPtr vertexPositionMemory = Marshal.AllocHGlobal(VectexCount * 3 * sizeof(float));
-        private IntPtr texturePositionMemory = Marshal.AllocHGlobal(VectexCount * 2 * sizeof(float));
-        private IntPtr trianleMemory = Marshal.AllocHGlobal(VectexCount * sizeof(int));
+        private IntPtr vertexPositionMemory = Marshal.AllocHGlobal(VertexCount * 3 * sizeof(float));
+        private IntPtr texturePositionMemory = Marshal.AllocHGlobal(VertexCount * 2 * sizeof(float));
+        private IntPtr triangleMemory = Marshal.AllocHGlobal(VertexCount * sizeof(int));
         
-        private float[] vertexPositionList = new float[VectexCount * 3];
-        private float[] texturePositionList = new float[VectexCount * 2];
-        private int[] triangles = new int[VectexCount];
+        private float[] vertexPositionList = new float[VertexCount * 3];
+        private float[] texturePositionList = new float[VertexCount * 2];
+        private int[] triangles = new int[VertexCount];
         public const int FOV_ARRAY_LEN = 18;
         /// <summary>
         /// Receives the FOV_ARRAY_LEN tile bytes copied from the player's array.
@@ -58,7 +58,7 @@ namespace VRPlayerSDK
         {
             Marshal.FreeHGlobal(vertexPositionMemory);
             Marshal.FreeHGlobal(texturePositionMemory);
-            Marshal.FreeHGlobal(trianleMemory);
+            Marshal.FreeHGlobal(triangleMemory);
             Marshal.FreeHGlobal(titleMemory);
             deallocFovMesh();
         }
@@ -88,20 +88,20 @@ namespace VRPlayerSDK
             // larger earlier mesh stay in these arrays.
             vertexPositionMap.Initialize();
             texturePositionMap.Initialize();
-            triangles = new int[VectexCount];
+            triangles = new int[VertexCount];
 
 
             // Reads the bytes from offset 8 onward, skipping the header that Decoder tests at
             // index 8.
             Marshal.Copy(fovIdx2tile, 8, titleMemory, FOV_ARRAY_LEN);
-            updateFov(titleMemory, FOV_ARRAY_LEN, vertexPositionMemory, texturePositionMemory, trianleMemory);
+            updateFov(titleMemory, FOV_ARRAY_LEN, vertexPositionMemory, texturePositionMemory, triangleMemory);
 
-            // Must not exceed VectexCount, or the copies below overrun the managed arrays.
+            // Must not exceed VertexCount, or the copies below overrun the managed arrays.
             var length = getVertexCount();
 
             Marshal.Copy(vertexPositionMemory, vertexPositionList, 0, length * 3);
             Marshal.Copy(texturePositionMemory, texturePositionList, 0, length * 2);
-            Marshal.Copy(trianleMemory, triangles, 0, length);
+            Marshal.Copy(triangleMemory, triangles, 0, length);
             var j = 0;
             var k = 0;
             // Each vertex takes 3 floats and each UV takes 2. With 1000 vertices that is 3000 and
@@ -121,12 +121,12 @@ namespace VRPlayerSDK
         }
         
         /// <summary>
-        /// Writes one vertex from native code. An index outside 0..VectexCount-1 is logged and
+        /// Writes one vertex from native code. An index outside 0..VertexCount-1 is logged and
         /// ignored.
         /// </summary>
         public void FovModeMeshCallback(float vertexX, float vertexY, float vertexZ, float uvX, float uvY, int index)
         {
-            if (index < 0 || index >= VectexCount)
+            if (index < 0 || index >= VertexCount)
             {
                 Debug.Log("[8kFOV]vertexX = " + vertexX + ", vertexY=" + vertexY + ", vertexZ=" + vertexZ + ", uvX=" + uvX + ", uvY=" + uvY + ", index=" + index);
                 return;

@@ -51,7 +51,7 @@ namespace VRPlayerSDK
         [DllImport("GalvorioCloudPlayer")]
         private static extern System.IntPtr Unity_Media_Surface_Plugin_EventCallback();
 
-        private int natvieTextureId;
+        private int nativeTextureId;
         private Texture2D videoTexture;
 
         public Texture2D GetVideoTexture()
@@ -69,7 +69,7 @@ namespace VRPlayerSDK
 
             this.mediaData = mediaData;
             Unity_Media_Surface_Init();
-            this.natvieTextureId = textureID;
+            this.nativeTextureId = textureID;
             IssuePluginEvent(MediaSurfaceEventType.Initialize);
         }
 
@@ -96,7 +96,7 @@ namespace VRPlayerSDK
             // initUnityMediaSurface; in OES mode Unity wraps the native texture instead.
             if (!mediaData.IsOES())
             {
-                Unity_Media_Surface_SetTextureId(this.natvieTextureId);
+                Unity_Media_Surface_SetTextureId(this.nativeTextureId);
             }
             System.IntPtr surface = Unity_Media_Spere_Surface_GetObject();
 

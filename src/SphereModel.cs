@@ -18,23 +18,23 @@ namespace VRPlayerSDK
         /// One vertex per triangle index, so 15552 indices make 5184 triangles with no shared
         /// vertices.
         /// </summary>
-        private const int VectexCount = 15552; //顶点数量
+        private const int VertexCount = 15552; //顶点数量
 
-        private int[] vertexTriangles = new int[VectexCount]; //三角形三个顶点序号
-        private Vector3[] vertexPositionMap = new Vector3[VectexCount]; //顶点坐标Vector3
-        private Vector3[] vertexNormalMap = new Vector3[VectexCount]; //顶点法向量Vector3
-        private Vector2[] texturePositionMap = new Vector2[VectexCount]; //映射坐标Vector2
+        private int[] vertexTriangles = new int[VertexCount]; //三角形三个顶点序号
+        private Vector3[] vertexPositionMap = new Vector3[VertexCount]; //顶点坐标Vector3
+        private Vector3[] vertexNormalMap = new Vector3[VertexCount]; //顶点法向量Vector3
+        private Vector2[] texturePositionMap = new Vector2[VertexCount]; //映射坐标Vector2
 
-        private float[] vertexPositionList = new float[VectexCount*3]; //顶点坐标float
-        private float[] vertexNormalList = new float[VectexCount*3]; //顶点法向量float
-        private float[] texturePositionList = new float[VectexCount*2]; //映射坐标float
+        private float[] vertexPositionList = new float[VertexCount*3]; //顶点坐标float
+        private float[] vertexNormalList = new float[VertexCount*3]; //顶点法向量float
+        private float[] texturePositionList = new float[VertexCount*2]; //映射坐标float
 
         [DllImport("GalvorioCloudPlayer")]
         static extern public void initSphereMesh(System.IntPtr vertices, System.IntPtr normals, System.IntPtr uvs, System.IntPtr triangles, bool bExtTexOES);
 
         private void Awake()
         {
-            InitMeshModle();
+            InitMeshModel();
         }
 
         private void Start() 
@@ -49,7 +49,7 @@ namespace VRPlayerSDK
         }
 
         //初始化Mesh模型
-        private void InitMeshModle()
+        private void InitMeshModel()
         {
             //添加组件
             gameObject.AddComponent<MeshFilter>();
@@ -70,10 +70,10 @@ namespace VRPlayerSDK
         {
             // Byte sizes assume 4-byte floats and ints; for example, 15552 × 4 × 3 = 186624 bytes
             // of positions.
-            int vertexPositionBytes = VectexCount*4*3; //顶点坐标
-            int texturePositionBytes = VectexCount*4*2; //映射坐标
+            int vertexPositionBytes = VertexCount*4*3; //顶点坐标
+            int texturePositionBytes = VertexCount*4*2; //映射坐标
             int vertexNormalBytes = vertexPositionBytes; //法向量坐标
-            int vertexTrianglesBytes = VectexCount*4; //顶点序号
+            int vertexTrianglesBytes = VertexCount*4; //顶点序号
 
             IntPtr intPtrVertexPosition = Marshal.AllocHGlobal(vertexPositionBytes);
             IntPtr intPtrTexturePosition = Marshal.AllocHGlobal(texturePositionBytes);
@@ -83,16 +83,16 @@ namespace VRPlayerSDK
             // native signature.
             initSphereMesh(intPtrVertexPosition, intPtrVertexNormal, intPtrTexturePosition, intPtrVertexTriangles, bExtTexOES);
             // 46656 = 15552 × 3 floats, and 31104 = 15552 × 2 floats; these literals must change
-            // along with VectexCount.
+            // along with VertexCount.
             Marshal.Copy(intPtrVertexPosition, vertexPositionList, 0, 46656);
             Marshal.Copy(intPtrTexturePosition, texturePositionList, 0,31104);
             Marshal.Copy(intPtrVertexNormal, vertexNormalList, 0,46656);
-            Marshal.Copy(intPtrVertexTriangles, vertexTriangles, 0, VectexCount);
+            Marshal.Copy(intPtrVertexTriangles, vertexTriangles, 0, VertexCount);
 
             int j = 0;
             int k = 0;
             int l = 0;
-            for(int i = 0; i < VectexCount; i++)
+            for(int i = 0; i < VertexCount; i++)
             {
                 vertexPositionMap[i] = new Vector3(vertexPositionList[j++], vertexPositionList[j++], vertexPositionList[j++]);
                 vertexNormalMap[i] = new Vector3(vertexNormalList[k++], vertexNormalList[k++], vertexNormalList[k++]);

@@ -13,15 +13,15 @@ namespace VRPlayerSDK {
         private double fireTime;
         private WaitCallback callback;
 
-        public ThreadHandleAction(WaitCallback cb, double delayMisc)
+        public ThreadHandleAction(WaitCallback cb, double delayMillis)
         {
             // Uses local wall-clock time, so a change to the system clock shifts when the action
             // fires.
-            fireTime = DateTime.Now.Ticks / (double)TimeSpan.TicksPerMillisecond + delayMisc;
+            fireTime = DateTime.Now.Ticks / (double)TimeSpan.TicksPerMillisecond + delayMillis;
             callback = cb;
         }
 
-        public bool Valide()
+        public bool IsValid()
         {
             if (callback != null)
             {
