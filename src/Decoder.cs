@@ -46,11 +46,11 @@ namespace VRPlayerSDK
             if (beginUpdateFov && currPlayer == fovPlayer)
             {
                 fovPlayer.updateFov();
-                byte[] fovIdx2title = fovPlayer.GetFovArray();
-                Debug.Log("[VRPLAYER] update fovIdx2title =" + string.Join(",", fovIdx2title));
+                byte[] fovIdx2tile = fovPlayer.GetFovArray();
+                Debug.Log("[VRPLAYER] update fovIdx2tile =" + string.Join(",", fovIdx2tile));
                 // Byte 8 of the tile array is the one tested to decide whether this frame counts
                 // as high resolution.
-                if (fovIdx2title[8] >= 128)
+                if (fovIdx2tile[8] >= 128)
                 {
                     showHDCount++;
                 }else {
@@ -63,7 +63,7 @@ namespace VRPlayerSDK
                 }
                 // FovModel.UpdateFov copies FOV_ARRAY_LEN bytes starting at offset 8, so this
                 // array must hold at least 26 bytes.
-                m_FovModel.UpdateFov(fovIdx2title);
+                m_FovModel.UpdateFov(fovIdx2tile);
             }
             if (currPlayer == commonPlayer)
             {

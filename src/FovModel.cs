@@ -35,7 +35,7 @@ namespace VRPlayerSDK
         /// <summary>
         /// Receives the FOV_ARRAY_LEN tile bytes copied from the player's array.
         /// </summary>
-        private IntPtr titleMemory = Marshal.AllocHGlobal(FOV_ARRAY_LEN);
+        private IntPtr tileMemory = Marshal.AllocHGlobal(FOV_ARRAY_LEN);
 
 
      
@@ -59,7 +59,7 @@ namespace VRPlayerSDK
             Marshal.FreeHGlobal(vertexPositionMemory);
             Marshal.FreeHGlobal(texturePositionMemory);
             Marshal.FreeHGlobal(triangleMemory);
-            Marshal.FreeHGlobal(titleMemory);
+            Marshal.FreeHGlobal(tileMemory);
             deallocFovMesh();
         }
         
@@ -93,8 +93,8 @@ namespace VRPlayerSDK
 
             // Reads the bytes from offset 8 onward, skipping the header that Decoder tests at
             // index 8.
-            Marshal.Copy(fovIdx2tile, 8, titleMemory, FOV_ARRAY_LEN);
-            updateFov(titleMemory, FOV_ARRAY_LEN, vertexPositionMemory, texturePositionMemory, triangleMemory);
+            Marshal.Copy(fovIdx2tile, 8, tileMemory, FOV_ARRAY_LEN);
+            updateFov(tileMemory, FOV_ARRAY_LEN, vertexPositionMemory, texturePositionMemory, triangleMemory);
 
             // Must not exceed VertexCount, or the copies below overrun the managed arrays.
             var length = getVertexCount();

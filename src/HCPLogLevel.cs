@@ -8,7 +8,7 @@ namespace VRPlayerSDK
     /// </summary>
     public class HCPLogLevel
     {
-        private static string HCPLogPath = "com/galvorio/cloudplayer/sdk/HCPLogLevel";
+        private static string HCPLogLevelClassPath = "com/galvorio/cloudplayer/sdk/HCPLogLevel";
 
         static AndroidJavaClass  GetLogLevelInstance()
         {
@@ -111,7 +111,7 @@ namespace VRPlayerSDK
         private static class LogLevelSingleton
         {
             
-            public static AndroidJavaClass hcpLogLevel = new AndroidJavaClass(HCPLogPath);
+            public static AndroidJavaClass hcpLogLevel = new AndroidJavaClass(HCPLogLevelClassPath);
         }
     }
     

@@ -146,7 +146,7 @@ namespace VRPlayerSDK
             ThreadHandle.RunAsync(reportOrientation);
 
             System.IntPtr surfaceFov = Dssr_Native_Fov_Plugin_GetObject();
-            mediaPlayer.SetTitleSurface(surfaceFov);
+            mediaPlayer.SetTileSurface(surfaceFov);
             
             System.IntPtr nativeTextureFov = Dssr_Native_Fov_Plugin_GetNativeExtTextureId();
             System.IntPtr nativeTextureSphere = Dssr_Native_Sphere_Plugin_GetNativeExtTextureId();

@@ -101,10 +101,10 @@ namespace VRPlayerSDK
         public void Update8KFOVScreen(byte[] fovIdx2tile)
         {
             // Fov must already be assigned; a missing FovModel is tolerated, a null Fov is not.
-            FovModel fovMode = Fov.GetComponent<FovModel>();
-            if (fovMode != null)
+            FovModel fovModel = Fov.GetComponent<FovModel>();
+            if (fovModel != null)
             {
-                fovMode.UpdateFov(fovIdx2tile);
+                fovModel.UpdateFov(fovIdx2tile);
             }
         }
 

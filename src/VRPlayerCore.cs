@@ -30,7 +30,7 @@ namespace VRPlayerSDK
 
     /// <summary>
     /// Wraps one native player instance. Configuration setters (surfaces, URL, bookmark, live, DRM)
-    /// only store values; they take effect at the next ReadyToPlay or SetTitleSurface, which
+    /// only store values; they take effect at the next ReadyToPlay or SetTileSurface, which
     /// recreates the player.
     /// </summary>
     public class VRPlayerCore
@@ -117,7 +117,7 @@ namespace VRPlayerSDK
         public void Start()
         {
             // Start can create a bare player with no config, URL or surfaces if called before
-            // ReadyToPlay or SetTitleSurface.
+            // ReadyToPlay or SetTileSurface.
             if (null == this.hwCloudPlayer)
             {
                 this.hwCloudPlayer = VRPlayer.VRPlayerInstance().CallStatic<AndroidJavaObject>("create");
@@ -373,9 +373,9 @@ namespace VRPlayerSDK
         /// Setting the tile surface starts two-surface initialization immediately. The sphere
         /// surface and data source must already be set, or init returns early.
         /// </summary>
-        public void SetTitleSurface(IntPtr titleSurfaces)
+        public void SetTileSurface(IntPtr tileSurfaces)
         {
-            this.tileSurface = titleSurfaces;
+            this.tileSurface = tileSurfaces;
             isInitFov = true;
             InitMediaPlayerFov(sphereSurface, tileSurface,videoUrl);
         }
@@ -420,7 +420,7 @@ namespace VRPlayerSDK
         void InitMediaPlayerFov(IntPtr surface1, IntPtr surface2, string url)
         {
             InitDrmConfig();
-            // isInitFov is true only when entered from SetTitleSurface; InitMediaPlayer clears it,
+            // isInitFov is true only when entered from SetTileSurface; InitMediaPlayer clears it,
             // so the single-surface path skips the second-surface check below.
             if (isInitFov)
             {
