@@ -57,7 +57,7 @@ namespace VRPlayerSDK
                     Debug.Log("[VRPLAYER] highResolutionShowPct render_lost !");
                 }
                 TotalShowCount++;
-                highResolutionShowPct = (double)(showHDCount) / (double)(TotalShowCount);
+                highResolutionShowPct = (double)showHDCount / TotalShowCount;
                 if (TotalShowCount % 60 == 0 ){
                     Debug.Log("[VRPLAYER] TotalShowCount =" + TotalShowCount + " showHDCount = " + showHDCount + " highResolutionShowPct = " + highResolutionShowPct);
                 }

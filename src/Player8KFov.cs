@@ -268,7 +268,7 @@ namespace VRPlayerSDK
               // tiles fall back to the default.
               if (tileTimeStamp == 0)
               {
-                Debug.Log($"[8KFOV]IssueSpherePluginEvent->tileTimeStamp：{0}|EventType:{MediaSurfaceEventType.Update}");
+                Debug.Log($"[8KFOV]IssueSpherePluginEvent->tileTimeStamp：{tileTimeStamp}|EventType:{MediaSurfaceEventType.Update}");
                 IssueSpherePluginEvent(MediaSurfaceEventType.Update);
                 ResetFovIndex2Tile();
                 return;

@@ -150,7 +150,7 @@ namespace VRPlayerSDK
 
         public string GetCurrentMediaBitrate()
         {
-            return mediaPlayer != null ? "" : "";
+            return "";
         }
 
         public virtual int StartPlayer()

@@ -82,11 +82,9 @@ namespace VRPlayerSDK
             // The argument order here is positions, normals, UVs, triangles, and must match the
             // native signature.
             initSphereMesh(intPtrVertexPosition, intPtrVertexNormal, intPtrTexturePosition, intPtrVertexTriangles, bExtTexOES);
-            // 46656 = 15552 × 3 floats, and 31104 = 15552 × 2 floats; these literals must change
-            // along with VertexCount.
-            Marshal.Copy(intPtrVertexPosition, vertexPositionList, 0, 46656);
-            Marshal.Copy(intPtrTexturePosition, texturePositionList, 0,31104);
-            Marshal.Copy(intPtrVertexNormal, vertexNormalList, 0,46656);
+            Marshal.Copy(intPtrVertexPosition, vertexPositionList, 0, VertexCount*3);
+            Marshal.Copy(intPtrTexturePosition, texturePositionList, 0,VertexCount*2);
+            Marshal.Copy(intPtrVertexNormal, vertexNormalList, 0,VertexCount*3);
             Marshal.Copy(intPtrVertexTriangles, vertexTriangles, 0, VertexCount);
 
             int j = 0;
